@@ -4,8 +4,6 @@ using System.Linq;
 using System.Xml;
 using UnityEngine;
 
-using ScoreUpdater = InGameScoreUpdater;
-
 /// <summary>
 /// Singleton manager for the split-screen worlds: owns the GameFields and their Cameras (kept
 /// index-aligned), mirrors the main player into every world, drives slow motion and zoom, and ends
@@ -681,7 +679,7 @@ public class ScreenManager : MonoBehaviour
 	private IEnumerator EndGame()
 	{
 		// Check for upgrades pending
-		ScoreUpdater updater = GameObject.FindGameObjectWithTag("ScoreUpdater").GetComponent<ScoreUpdater>();
+		InGameScoreUpdater updater = GameObject.FindGameObjectWithTag("ScoreUpdater").GetComponent<InGameScoreUpdater>();
 
 		if(updater.UpgradePending)
 		{
