@@ -719,7 +719,7 @@ public class ScreenManager : MonoBehaviour
 		yield return new WaitForSeconds(2.0f);
 		
 		InputManager.Instance.MenuEnabled = true;
-		Application.LoadLevel(1);
+		Application.LoadLevel(3);
 	}
 
 	/// <summary>
