@@ -698,7 +698,7 @@ public class ScreenManager : MonoBehaviour
 		}
 
 		InputManager.Instance.MenuEnabled = false;
-		PlayerDataManager.Instance.StartAutoDifficultyIncrement();
+		PlayerDataManager.Instance.StopAutoDifficultyIncrement();
 
 		// Start FadeOut
 		StartCoroutine(FadeOutAudio());

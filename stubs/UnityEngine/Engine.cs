@@ -164,9 +164,12 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>Newest behaviour first: a manager made later (input) sees a frame's buttons before an older one (menus).</summary>
 		static void SendAll(string message)
 		{
-			foreach (MonoBehaviour b in behaviours.ToArray())
+			MonoBehaviour[] all = behaviours.ToArray();
+			Array.Reverse(all);
+			foreach (MonoBehaviour b in all)
 			{
 				if (b.started && !b.destroyed && b.Enabled && b.go.ActiveInHierarchy) Send(b, message);
 			}
@@ -207,7 +210,12 @@ namespace UnityEngine
 
 		internal static void LogException(Exception e)
 		{
-			string where = e.StackTrace is null ? "" : e.StackTrace.Split('\n')[0].Trim();
+			string where = "";
+			foreach (string frame in (e.StackTrace ?? "").Split('\n'))
+			{
+				where = frame.Trim();
+				if (!where.StartsWith("at UnityEngine.")) break;
+			}
 			Debug.LogError(e.GetType().Name + ": " + e.Message + " " + where);
 		}
 

@@ -70,5 +70,6 @@ public class CreditsAndScoreTests : GameTest
 		Assert.Equal(3600u, data.PlayerTotalScore);
 		Assert.Equal(6, data.PlayerTotalLives);
 		Assert.Equal(0.15f, data.playerStats.rateOfFire);
+		Assert.True(Logged("Attempt to set non-existant property 'openscreen'"));
 	}
 }

@@ -55,6 +55,32 @@ public abstract class GameTest : IDisposable
 		Assert.Equal(1, Application.loadedLevel);
 	}
 
+	/// <summary>From the logo through the main menu's Play Game into the first frames of play.</summary>
+	protected static void StartGame()
+	{
+		StartToMainMenu();
+		Choose("Play Game");
+		Frames(2);
+		Assert.Equal(2, Application.loadedLevel);
+	}
+
+	protected static GameFieldManagerBehavior Field(int index) { return ScreenManager.Instance.GameFields[index]; }
+
+	/// <summary>Puts a new enemy of the type at a point of the field.</summary>
+	protected static GameObject Spawn(string type, Vector3 local, int field = 0)
+	{
+		GameObject enemy = Field(field).EnemyCreator.SpawnEnemy(type);
+		enemy.transform.localPosition = local;
+		return enemy;
+	}
+
+	protected static void StopWaves()
+	{
+		foreach (GameFieldManagerBehavior f in ScreenManager.Instance.GameFields) f.EnemyCreator.enabled = false;
+		foreach (BaseEnemyBehavior e in All<BaseEnemyBehavior>()) UnityEngine.Object.Destroy(e.gameObject);
+		Frames(1);
+	}
+
 	protected static T[] All<T>() where T : Component
 	{
 		return Engine.AllObjects().Where(g => g.activeInHierarchy).SelectMany(g => g.GetComponents<T>()).ToArray();

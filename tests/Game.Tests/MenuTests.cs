@@ -128,6 +128,14 @@ public class MenuTests : GameTest
 		Choose("Off");
 		Assert.False(settings.SoundEffectsEnabled);
 		Assert.Equal("Sound", TopMenu().MenuName);
+
+		Choose("Back");
+		Choose("Back");
+		Choose("Play Game");
+		Frames(2);
+		Input.SetAxis("ShootHorizontal", 1);
+		Frames(1);
+		Assert.True(InputManager.Instance.AimingVector == new Vector3(0.25f, 0, 0));
 	}
 
 	[Fact]
@@ -189,5 +197,21 @@ public class MenuTests : GameTest
 		Assert.True(Logged("Incorrect header format"));
 		Assert.True(PlayerDataManager.Instance.playerSettings.MusicEnabled);
 		Assert.Equal(15f, PlayerDataManager.Instance.PersistantDifficulty);
+	}
+
+	[Fact]
+	public void ResetSaveDataIsUnavailableOutsideTheMainMenu()
+	{
+		StartGame();
+		PlayerDataManager.Instance.PlayerTotalScore = 5000;
+		Press("Quit");
+		Choose("Options   >");
+		Choose("Gameplay   >");
+		GameMenuItem reset = Items(TopMenu()).Single(i => i.MenuItemText == "Reset Save Data   >");
+		Assert.Contains(reset.GetComponentsInChildren<Renderer>(), r => r.name == "Model" && r.sharedMaterial.name == "Unavailable");
+		Choose("Reset Save Data   >");
+		Frames(2);
+		Assert.Equal("Gameplay", TopMenu().MenuName);
+		Assert.Equal(5000u, PlayerDataManager.Instance.PlayerTotalScore);
 	}
 }
