@@ -719,6 +719,8 @@ public class ScreenManager : MonoBehaviour
 		yield return new WaitForSeconds(2.0f);
 		
 		InputManager.Instance.MenuEnabled = true;
+		// The fade above leaves the listener silent; the next scene's music plays at full volume.
+		AudioListener.volume = 1.0f;
 		Application.LoadLevel(3);
 	}
 

@@ -72,7 +72,7 @@ static class Program
 		return true;
 	}
 
-	/// <summary>The last frame's GUI labels, then each active object with a text, a renderer or a camera.</summary>
+	/// <summary>The last frame's GUI labels, then each active object with a text, a renderer, a camera or a sound.</summary>
 	static void Show()
 	{
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "-- scene {0}, frame {1}, game time {2:0.00} s",
@@ -89,7 +89,9 @@ static class Program
 			TextMesh text = g.GetComponent<TextMesh>();
 			Renderer renderer = g.GetComponent<Renderer>();
 			Camera camera = g.GetComponent<Camera>();
-			if (text == null && renderer == null && camera == null) continue;
+			AudioSource sound = g.GetComponent<AudioSource>();
+			if (sound != null && sound.clip == null) sound = null;
+			if (text == null && renderer == null && camera == null && sound == null) continue;
 			Transform parent = g.transform.parent;
 			StringBuilder s = new StringBuilder(parent != null ? parent.name + "/" + g.name : g.name);
 			Vector3 p = g.transform.position;
@@ -107,6 +109,11 @@ static class Program
 				if (m != null && m.HasProperty("_Alpha")) s.AppendFormat(CultureInfo.InvariantCulture, " alpha {0:0.00}", m.GetFloat("_Alpha"));
 			}
 			if (camera != null) s.Append(" camera rect " + camera.rect + (camera.enabled ? "" : " (off)"));
+			if (sound != null)
+			{
+				s.AppendFormat(CultureInfo.InvariantCulture, " sound {0} {1} volume {2:0.00}", sound.clip.name,
+					sound.isPlaying ? "playing" : "stopped", sound.volume * AudioListener.volume);
+			}
 			Console.WriteLine(s.ToString());
 		}
 	}

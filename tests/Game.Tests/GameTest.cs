@@ -74,11 +74,20 @@ public abstract class GameTest : IDisposable
 		return enemy;
 	}
 
+	/// <summary>Stops the spawners, shoots down the enemies there are, and waits for their remains to go.</summary>
 	protected static void StopWaves()
 	{
 		foreach (GameFieldManagerBehavior f in ScreenManager.Instance.GameFields) f.EnemyCreator.enabled = false;
-		foreach (BaseEnemyBehavior e in All<BaseEnemyBehavior>()) UnityEngine.Object.Destroy(e.gameObject);
-		Frames(1);
+		UnityEngine.Object bullet = Resources.Load("Bullet");
+		foreach (BaseEnemyBehavior e in All<BaseEnemyBehavior>())
+		{
+			GameObject shot = (GameObject)UnityEngine.Object.Instantiate(bullet, e.transform.position, Quaternion.identity);
+			shot.transform.parent = e.transform.parent;
+		}
+		Frames(4);
+		Assert.Empty(All<BaseEnemyBehavior>());
+		Seconds(1.1f);
+		PlayerDataManager.Instance.PlayerScore = 0;
 	}
 
 	protected static T[] All<T>() where T : Component
@@ -110,6 +119,18 @@ public abstract class GameTest : IDisposable
 		Assert.True(index >= 0, label + " is not in " + string.Join(", ", Labels(menu)));
 		while (menu.ActiveOption != index) Press("MenuDown");
 		Press("MenuEnter");
+	}
+
+	/// <summary>A field of the game's that no job shows, read for a rule's test.</summary>
+	protected static object Member(object o, string name)
+	{
+		System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+		for (Type t = o.GetType(); t != null; t = t.BaseType)
+		{
+			System.Reflection.FieldInfo f = t.GetField(name, any);
+			if (f != null) return f.GetValue(o);
+		}
+		throw new ArgumentException(name);
 	}
 
 	protected static bool Logged(string text) { return Engine.Log.Any(l => l.Contains(text)); }

@@ -158,8 +158,11 @@ public class PlayTests : GameTest
 		Assert.True(Logged("Game over!"));
 		Assert.Equal(0.4f, gameOver.GetComponent<Renderer>().material.GetColor("_Color").a, 3);
 		Assert.True(Field(0).WorldGameOver);
-		Seconds(3);
+		Seconds(1);
+		Assert.True(AudioListener.volume < 0.2f);
+		Seconds(2);
 		Assert.Equal(3, Application.loadedLevel);
+		Assert.Equal(1, AudioListener.volume);
 		Assert.InRange(data.PersistantDifficulty, 18.5f, 19);
 	}
 
@@ -205,12 +208,6 @@ public class PlayTests : GameTest
 		Choose("Credits");
 		Choose("Yes");
 		Assert.Equal(4, Application.loadedLevel);
-	}
-
-	static object Member(object o, string name)
-	{
-		System.Reflection.BindingFlags any = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
-		return o.GetType().GetField(name, any).GetValue(o);
 	}
 
 	[Fact]
