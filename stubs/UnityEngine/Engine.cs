@@ -24,7 +24,7 @@ namespace UnityEngine
 
 		/// <summary>The folder that holds Resources/, Scenes/ and ProjectSettings.json.</summary>
 		public static string DataPath = AppContext.BaseDirectory;
-		/// <summary>The assembly that holds the game's scripts, loaded by name from DataPath.</summary>
+		/// <summary>The assembly that holds the game's scripts, loaded by name when a prefab names a script.</summary>
 		public static string ScriptAssembly = "Game";
 		/// <summary>Where Debug lines go as they come; null keeps them only in Log.</summary>
 		public static TextWriter LogWriter = Console.Out;
