@@ -96,7 +96,7 @@ namespace UnityEngine
 			}
 			foreach (Rigidbody r in bodies) r.Step(dt);
 
-			HashSet<(Collider, Collider)> now = new HashSet<(Collider, Collider)>();
+			List<(Collider, Collider)> found = new List<(Collider, Collider)>();
 			List<Rigidbody> attached = colliders.ConvertAll(c => c.attachedRigidbody);
 			List<Bounds> boxes = colliders.ConvertAll(c => c.bounds);
 			for (int i = 0; i < colliders.Count; i++)
@@ -108,12 +108,12 @@ namespace UnityEngine
 					if (attached[i] == attached[j]) continue;
 					if (LayerMask.Ignored(a.go.layer, b.go.layer)) continue;
 					if (!boxes[i].Intersects(boxes[j])) continue;
-					now.Add((a, b));
+					found.Add((a, b));
 				}
 			}
 			HashSet<(Collider, Collider)> before = touching;
-			touching = now;
-			foreach ((Collider a, Collider b) in now)
+			touching = new HashSet<(Collider, Collider)>(found);
+			foreach ((Collider a, Collider b) in found)
 			{
 				string message = before.Contains((a, b)) ? "OnCollisionStay" : "OnCollisionEnter";
 				Tell(a, b, message);
