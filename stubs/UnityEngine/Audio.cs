@@ -33,10 +33,6 @@ namespace UnityEngine
 		public bool isPlaying { get { return playing; } }
 		public int timeSamples { get { return (int)position; } set { position = value; } }
 
-		/// <summary>The clip last started with PlayOneShot, and how many were started.</summary>
-		public AudioClip LastOneShot { get; private set; }
-		public int OneShots { get; private set; }
-
 		internal override void OnEngineAwake()
 		{
 			if (m_PlayOnAwake && m_Clip is not null) Play();
@@ -65,12 +61,8 @@ namespace UnityEngine
 			position = 0;
 		}
 
-		public void PlayOneShot(AudioClip clip)
-		{
-			Check();
-			LastOneShot = clip;
-			OneShots++;
-		}
+		/// <summary>Silent: a one-shot leaves the source's own clip and position alone.</summary>
+		public void PlayOneShot(AudioClip clip) { Check(); }
 
 		internal void Advance(float seconds)
 		{

@@ -119,8 +119,7 @@ namespace UnityEngine
 		[SerializeField] RenderingPath m_RenderingPath = RenderingPath.UsePlayerSettings;
 
 		public Rect rect { get { Check(); return m_Rect; } set { Check(); m_Rect = value; } }
-		public float fieldOfView { get { Check(); return m_FieldOfView; } set { Check(); m_FieldOfView = value; } }
-		public float fov { get { return fieldOfView; } set { fieldOfView = value; } }
+		public float fov { get { Check(); return m_FieldOfView; } set { Check(); m_FieldOfView = value; } }
 		public RenderingPath renderingPath { get { Check(); return m_RenderingPath; } set { Check(); m_RenderingPath = value; } }
 
 		public static Camera main
@@ -188,7 +187,7 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public static class Screen
@@ -204,12 +203,12 @@ namespace UnityEngine
 			get
 			{
 				Resolution[] all = new Resolution[sizes.GetLength(0)];
-				for (int i = 0; i < all.Length; i++) all[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1], refreshRate = 60 };
+				for (int i = 0; i < all.Length; i++) all[i] = new Resolution { width = sizes[i, 0], height = sizes[i, 1] };
 				return all;
 			}
 		}
 
-		public static Resolution currentResolution { get { return new Resolution { width = width, height = height, refreshRate = 60 }; } }
+		public static Resolution currentResolution { get { return new Resolution { width = width, height = height }; } }
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{

@@ -32,8 +32,6 @@ namespace UnityEngine
 		public static int FrameCount { get; private set; }
 		public static bool QuitRequested { get; internal set; }
 
-		internal static List<GameObject> Objects { get { return new List<GameObject>(objects); } }
-
 		/// <summary>Every live object of the scene, in the order they were made.</summary>
 		public static GameObject[] AllObjects() { return objects.ToArray(); }
 
@@ -200,9 +198,7 @@ namespace UnityEngine
 			object[] pass = m.GetParameters().Length == 0 ? null : args;
 			try
 			{
-				object result = m.Invoke(c, pass);
-				IEnumerator routine = result as IEnumerator;
-				if (routine is not null && c is MonoBehaviour) StartCoroutine((MonoBehaviour)c, routine);
+				m.Invoke(c, pass);
 			}
 			catch (TargetInvocationException e) { LogException(e.InnerException); }
 			catch (Exception e) { LogException(e); }

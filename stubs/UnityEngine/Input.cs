@@ -7,8 +7,8 @@ namespace UnityEngine
 {
 	public static class Input
 	{
-		public static readonly string[] Axes = { "Horizontal", "Vertical", "ShootHorizontal", "ShootVertical", "MenuScroll" };
-		public static readonly string[] Buttons = { "MenuUp", "MenuDown", "MenuEnter", "Quit", "StopShoot" };
+		static readonly string[] Axes = { "Horizontal", "Vertical", "ShootHorizontal", "ShootVertical", "MenuScroll" };
+		static readonly string[] Buttons = { "MenuUp", "MenuDown", "MenuEnter", "Quit", "StopShoot" };
 		const string AnyKeyName = "AnyKey", MouseName = "mouse";
 
 		static readonly Dictionary<string, float> axes = new Dictionary<string, float>();

@@ -168,7 +168,7 @@ namespace UnityEngine
 
 		public static GameObject Find(string name)
 		{
-			foreach (GameObject g in Engine.Objects)
+			foreach (GameObject g in Engine.AllObjects())
 			{
 				if (g.m_Name == name && g.ActiveInHierarchy) return g;
 			}
@@ -184,7 +184,7 @@ namespace UnityEngine
 		public static GameObject[] FindGameObjectsWithTag(string tag)
 		{
 			List<GameObject> found = new List<GameObject>();
-			foreach (GameObject g in Engine.Objects)
+			foreach (GameObject g in Engine.AllObjects())
 			{
 				if (g.tag_ == tag && g.ActiveInHierarchy) found.Add(g);
 			}
@@ -199,11 +199,8 @@ namespace UnityEngine
 
 		public GameObject gameObject { get { Check(); return go; } }
 		public Transform transform { get { Check(); return go.transform_; } }
-		public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
-		public Component GetComponent(Type type) { return gameObject.GetComponent(type); }
 		public T GetComponent<T>() where T : Component { return gameObject.GetComponent<T>(); }
-		public T[] GetComponents<T>() where T : Component { return gameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : Component { return gameObject.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() where T : Component { return gameObject.GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) where T : Component
@@ -306,8 +303,6 @@ namespace UnityEngine
 			set { Check(); localRotation_ = parent_ is null ? value : Quaternion.Inverse(parent_.WorldRotation) * value; }
 		}
 
-		public Vector3 lossyScale { get { Check(); return LossyScale; } }
-		public Vector3 forward { get { return rotation * Vector3.forward; } }
 
 		/// <summary>Setting the parent keeps the world position, rotation and scale.</summary>
 		public Transform parent

@@ -12,7 +12,6 @@ namespace UnityEngine
 		Vector3 velocity_;
 		Vector3 force;
 
-		public float mass { get { return m_Mass; } set { m_Mass = value; } }
 		public float drag { get { return m_Drag; } set { m_Drag = value; } }
 		public Vector3 velocity { get { Check(); return velocity_; } set { Check(); velocity_ = value; } }
 
@@ -34,11 +33,9 @@ namespace UnityEngine
 	{
 		[SerializeField] bool m_Enabled = true;
 		[SerializeField] Vector3 m_Size = Vector3.one;
-		[SerializeField] Vector3 m_Center;
 
 		public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
 		public Vector3 size { get { return m_Size; } set { m_Size = value; } }
-		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 
 		public Bounds bounds
 		{
@@ -46,7 +43,7 @@ namespace UnityEngine
 			{
 				Transform t = transform;
 				Vector3 s = Vector3.Scale(m_Size, t.LossyScale);
-				return new Bounds(t.TransformPointRaw(m_Center), new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)));
+				return new Bounds(t.WorldPosition, new Vector3(Mathf.Abs(s.x), Mathf.Abs(s.y), Mathf.Abs(s.z)));
 			}
 		}
 
@@ -71,8 +68,6 @@ namespace UnityEngine
 	{
 		public GameObject gameObject { get; internal set; }
 		public Collider collider { get; internal set; }
-		public Rigidbody rigidbody { get { return collider.attachedRigidbody; } }
-		public Transform transform { get { return gameObject.transform; } }
 	}
 
 	public static class Physics

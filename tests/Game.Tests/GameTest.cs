@@ -111,14 +111,17 @@ public abstract class GameTest : IDisposable
 		return Items(menu).Single(i => i.GetComponentsInChildren<Renderer>().Any(r => r.name == "Model" && r.sharedMaterial.name == "Selected")).MenuItemText;
 	}
 
-	/// <summary>Moves down the top menu to the item and chooses it.</summary>
-	protected static void Choose(string label)
+	/// <summary>Moves down the top menu to each item in turn and chooses it.</summary>
+	protected static void Choose(params string[] labels)
 	{
-		GameMenu menu = TopMenu();
-		int index = Array.IndexOf(Labels(menu), label);
-		Assert.True(index >= 0, label + " is not in " + string.Join(", ", Labels(menu)));
-		while (menu.ActiveOption != index) Press("MenuDown");
-		Press("MenuEnter");
+		foreach (string label in labels)
+		{
+			GameMenu menu = TopMenu();
+			int index = Array.IndexOf(Labels(menu), label);
+			Assert.True(index >= 0, label + " is not in " + string.Join(", ", Labels(menu)));
+			while (menu.ActiveOption != index) Press("MenuDown");
+			Press("MenuEnter");
+		}
 	}
 
 	/// <summary>A field of the game's that no job shows, read for a rule's test.</summary>

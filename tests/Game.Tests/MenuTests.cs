@@ -80,10 +80,7 @@ public class MenuTests : GameTest
 	public void GraphicsOptionsSetTheScreenShadowsAntiAliasingAndTextures()
 	{
 		StartToMainMenu();
-		Choose("Options   >");
-		Choose("Graphics   >");
-		Choose("Fullscreen  >");
-		Choose("On");
+		Choose("Options   >", "Graphics   >", "Fullscreen  >", "On");
 		Assert.True(Screen.fullScreen);
 
 		Choose("Resolution >");
@@ -94,14 +91,11 @@ public class MenuTests : GameTest
 		Assert.Equal(768, Screen.height);
 		Assert.True(Screen.fullScreen);
 
-		Choose("Shadows  >");
-		Choose("Off");
+		Choose("Shadows  >", "Off");
 		Assert.False(PlayerDataManager.Instance.playerSettings.UseDeferred);
-		Choose("Anti Aliasing   >");
-		Choose("Off");
+		Choose("Anti Aliasing   >", "Off");
 		Assert.Equal(0, QualitySettings.antiAliasing);
-		Choose("Textures   >");
-		Choose("Low Quality");
+		Choose("Textures   >", "Low Quality");
 		Assert.Equal(1, QualitySettings.masterTextureLimit);
 		Assert.Equal("Graphics", TopMenu().MenuName);
 		Choose("Back");
@@ -113,25 +107,19 @@ public class MenuTests : GameTest
 	{
 		StartToMainMenu();
 		PlayerDataManager.Settings settings = PlayerDataManager.Instance.playerSettings;
-		Choose("Options   >");
-		Choose("Mouse Sensitivity   >");
+		Choose("Options   >", "Mouse Sensitivity   >");
 		Assert.Equal("3", Selected(TopMenu()));
 		Choose("1 - Low");
 		Assert.Equal(1, settings.MouseSensitivity);
 		Assert.Equal(0.25f, settings.MouseSensitivityFloat);
 
-		Choose("Sound   >");
-		Choose("Music  >");
-		Choose("Off");
+		Choose("Sound   >", "Music  >", "Off");
 		Assert.False(settings.MusicEnabled);
-		Choose("Sound Effects  >");
-		Choose("Off");
+		Choose("Sound Effects  >", "Off");
 		Assert.False(settings.SoundEffectsEnabled);
 		Assert.Equal("Sound", TopMenu().MenuName);
 
-		Choose("Back");
-		Choose("Back");
-		Choose("Play Game");
+		Choose("Back", "Back", "Play Game");
 		Frames(2);
 		Input.SetAxis("ShootHorizontal", 1);
 		Frames(1);
@@ -143,13 +131,9 @@ public class MenuTests : GameTest
 	{
 		StartToMainMenu();
 		PlayerDataManager data = PlayerDataManager.Instance;
-		Choose("Options   >");
-		Choose("Gameplay   >");
-		Choose("Slow-Mo   >");
-		Choose("Off");
+		Choose("Options   >", "Gameplay   >", "Slow-Mo   >", "Off");
 		Assert.False(data.playerHandicaps.SlowMotion);
-		Choose("Screen Zoom   >");
-		Choose("Off");
+		Choose("Screen Zoom   >", "Off");
 		Assert.False(data.playerHandicaps.Zoom);
 
 		data.PlayerTotalScore = 5000;
@@ -162,8 +146,7 @@ public class MenuTests : GameTest
 		Assert.Equal("Gameplay", TopMenu().MenuName);
 		Assert.Equal(5000u, data.PlayerTotalScore);
 
-		Choose("Reset Save Data   >");
-		Choose("Yes");
+		Choose("Reset Save Data   >", "Yes");
 		Assert.Equal(5000u, data.PlayerTotalScore);
 		Choose("Yes");
 		Assert.Equal(0u, data.PlayerTotalScore);
@@ -175,10 +158,7 @@ public class MenuTests : GameTest
 	{
 		StartToMainMenu();
 		PlayerDataManager.Instance.PersistantDifficulty = 33;
-		Choose("Options   >");
-		Choose("Sound   >");
-		Choose("Music  >");
-		Choose("Off");
+		Choose("Options   >", "Sound   >", "Music  >", "Off");
 		Engine.LoadScene(1);
 		Frames(2);
 
@@ -205,8 +185,7 @@ public class MenuTests : GameTest
 		StartGame();
 		PlayerDataManager.Instance.PlayerTotalScore = 5000;
 		Press("Quit");
-		Choose("Options   >");
-		Choose("Gameplay   >");
+		Choose("Options   >", "Gameplay   >");
 		GameMenuItem reset = Items(TopMenu()).Single(i => i.MenuItemText == "Reset Save Data   >");
 		Assert.Contains(reset.GetComponentsInChildren<Renderer>(), r => r.name == "Model" && r.sharedMaterial.name == "Unavailable");
 		Choose("Reset Save Data   >");

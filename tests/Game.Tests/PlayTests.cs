@@ -185,8 +185,7 @@ public class PlayTests : GameTest
 		Assert.Equal("Pause", TopMenu().MenuName);
 		Choose("Options   >");
 		Assert.Equal("Options", TopMenu().MenuName);
-		Choose("Back");
-		Choose("How To Play");
+		Choose("Back", "How To Play");
 		Assert.False(GameObject.Find("ScoreUpdater").transform.GetChild(0).gameObject.activeSelf);
 		Input.PressAnyKey();
 		Frames(2);
@@ -197,16 +196,14 @@ public class PlayTests : GameTest
 		Choose("No");
 		Assert.Equal("Pause", TopMenu().MenuName);
 		GameFieldManagerBehavior field = Field(0);
-		Choose("Restart Game");
-		Choose("Yes");
+		Choose("Restart Game", "Yes");
 		Assert.Equal(2, Application.loadedLevel);
 		Frames(1);
 		Assert.NotSame(field, Field(0));
 		Assert.Equal(1, Time.timeScale);
 
 		Press("Quit");
-		Choose("Credits");
-		Choose("Yes");
+		Choose("Credits", "Yes");
 		Assert.Equal(4, Application.loadedLevel);
 	}
 

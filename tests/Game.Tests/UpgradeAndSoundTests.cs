@@ -158,20 +158,12 @@ public class UpgradeAndSoundTests : GameTest
 		Seconds(4);
 		Assert.Same(music, Music);
 		Assert.Equal(0.25f, music.volume, 2);
-		Choose("Options   >");
-		Choose("Sound   >");
-		Choose("Music  >");
-		Choose("Off");
+		Choose("Options   >", "Sound   >", "Music  >", "Off");
 		Assert.False(music.isPlaying);
-		Choose("Music  >");
-		Choose("On");
+		Choose("Music  >", "On");
 		Assert.True(music.isPlaying);
 
-		Choose("Sound Effects  >");
-		Choose("Off");
-		Choose("Back");
-		Choose("Back");
-		Choose("Play Game");
+		Choose("Sound Effects  >", "Off", "Back", "Back", "Play Game");
 		Frames(2);
 		Assert.Same(music, Music);
 		Seconds(0.6f);
@@ -195,10 +187,7 @@ public class UpgradeAndSoundTests : GameTest
 		Assert.False(ambience.isPlaying);
 		Seconds(0.6f);
 		Assert.Equal(0.25f, music.volume, 2);
-		Choose("Options   >");
-		Choose("Sound   >");
-		Choose("Music  >");
-		Choose("Off");
+		Choose("Options   >", "Sound   >", "Music  >", "Off");
 		Assert.False(ambience.isPlaying);
 		Assert.False(music.isPlaying);
 	}
@@ -241,13 +230,9 @@ public class UpgradeAndSoundTests : GameTest
 		Assert.Equal(Mathf.Max(wanderer.velocity.magnitude, 0.5f), spinner["Spin"].speed, 2);
 
 		Press("Quit");
-		Choose("Options   >");
-		Choose("Graphics   >");
-		Choose("Shadows  >");
-		Choose("Off");
+		Choose("Options   >", "Graphics   >", "Shadows  >", "Off");
 		Assert.Equal(RenderingPath.Forward, Field(0).FieldCamera.renderingPath);
-		Choose("Shadows  >");
-		Choose("On");
+		Choose("Shadows  >", "On");
 		Assert.Equal(RenderingPath.DeferredLighting, Field(1).FieldCamera.renderingPath);
 	}
 }
