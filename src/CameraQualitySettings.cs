@@ -19,6 +19,14 @@ public class CameraQualitySettings : MonoBehaviour {
 	
 	}
 
+    void OnDestroy()
+    {
+        if (PlayerDataManager.InstanceExists)
+        {
+            PlayerDataManager.Instance.playerSettings.OnDeferredSettingChanged -= DeferredRenderingChanged;
+        }
+    }
+
     void DeferredRenderingChanged()
     {
         Camera camera = this.GetComponent<Camera>();

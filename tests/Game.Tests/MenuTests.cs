@@ -103,6 +103,21 @@ public class MenuTests : GameTest
 	}
 
 	[Fact]
+	public void ShadowsChangedAfterAGameHasBeenLeftCloseTheirMenuAndSetTheNextGamesFieldCamera()
+	{
+		StartGame();
+		Press("Quit");
+		Choose("Main Menu", "Yes");
+		Seconds(5);
+		Assert.Equal(1, Application.loadedLevel);
+		Choose("Options   >", "Graphics   >", "Shadows  >", "Off");
+		Assert.Equal("Graphics", TopMenu().MenuName);
+		Choose("Back", "Back", "Play Game");
+		Frames(2);
+		Assert.Equal(RenderingPath.Forward, Field(0).FieldCamera.renderingPath);
+	}
+
+	[Fact]
 	public void SensitivityAndSoundOptionsSetTheirSettings()
 	{
 		StartToMainMenu();
