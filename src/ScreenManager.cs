@@ -674,7 +674,7 @@ public class ScreenManager : MonoBehaviour
 	
 	/// <summary>
 	/// While an upgrade is pending the end is deferred, and it is cancelled if that upgrade leaves
-	/// total lives above zero.
+	/// lives left above zero.
 	/// </summary>
 	private IEnumerator EndGame()
 	{
@@ -689,8 +689,8 @@ public class ScreenManager : MonoBehaviour
 				yield return null;
 			}
 
-			//Upgrade was given and total lives is > 0.
-			if(updater != null && PlayerDataManager.Instance.PlayerTotalLives > 0)
+			//Upgrade was given and lives left is > 0.
+			if(updater != null && PlayerDataManager.Instance.PlayerLivesLeft > 0)
 			{
 				Debug.Log("No longer in complete game over.");
 				yield break;

@@ -167,6 +167,26 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void AGameOverWhileAnUpgradeThatIsNotALifeIsPendingReachesTheScoreScreen()
+	{
+		StartToMainMenu();
+		PlayerDataManager data = PlayerDataManager.Instance;
+		data.PlayerTotalScore = 2800;
+		Choose("Play Game");
+		Frames(2);
+		StopWaves();
+		data.PlayerLivesLeft = 0;
+		KillShip();
+		Seconds(Field(0).PlayerWatcher.RespawnTime - 0.3f);
+		data.PlayerScore = 300;
+		while (!Field(0).WorldGameOver) Frames(1);
+		Assert.True(One<InGameScoreUpdater>().UpgradePending);
+		Seconds(7);
+		Assert.Equal(0.15f, data.playerStats.rateOfFire);
+		Assert.Equal(3, Application.loadedLevel);
+	}
+
+	[Fact]
 	public void PauseStopsTheGameAndOffersItsMenus()
 	{
 		StartGame();
