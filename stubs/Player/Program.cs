@@ -72,11 +72,13 @@ static class Program
 		return true;
 	}
 
-	/// <summary>The last frame's GUI labels, then each active object with a text, a renderer, a camera or a sound.</summary>
+	/// <summary>The screen's settings and the last frame's GUI labels, then each active object with a text, a renderer, a camera or a sound.</summary>
 	static void Show()
 	{
 		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "-- scene {0}, frame {1}, game time {2:0.00} s",
 			Application.loadedLevel, Engine.FrameCount, Time.time));
+		Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "screen {0} x {1} fullscreen {2}, anti-aliasing {3}, texture limit {4}",
+			Screen.width, Screen.height, Screen.fullScreen ? "on" : "off", QualitySettings.antiAliasing, QualitySettings.masterTextureLimit));
 		foreach (string label in GUI.LastFrameLabels)
 		{
 			if (!string.IsNullOrEmpty(label)) Console.WriteLine("label \"" + label.Replace("\n", "\\n") + "\"");
@@ -101,6 +103,8 @@ static class Program
 				s.AppendFormat(CultureInfo.InvariantCulture, " at ({0:0}, {1:0})", screen.x, screen.y);
 			}
 			s.AppendFormat(CultureInfo.InvariantCulture, " world ({0:0.00}, {1:0.00}, {2:0.00})", p.x, p.y, p.z);
+			Vector3 scale = g.transform.localScale;
+			if (scale != Vector3.one) s.AppendFormat(CultureInfo.InvariantCulture, " scale ({0:0.00}, {1:0.00}, {2:0.00})", scale.x, scale.y, scale.z);
 			if (text != null) s.Append(" text \"" + text.text.Replace("\n", "\\n") + "\"");
 			if (renderer != null)
 			{
@@ -108,7 +112,7 @@ static class Program
 				s.Append(" material " + (m != null ? m.name : "none") + (renderer.enabled ? "" : " (hidden)"));
 				if (m != null && m.HasProperty("_Alpha")) s.AppendFormat(CultureInfo.InvariantCulture, " alpha {0:0.00}", m.GetFloat("_Alpha"));
 			}
-			if (camera != null) s.Append(" camera rect " + camera.rect + (camera.enabled ? "" : " (off)"));
+			if (camera != null) s.Append(" camera rect " + camera.rect + " path " + camera.renderingPath + (camera.enabled ? "" : " (off)"));
 			if (sound != null)
 			{
 				s.AppendFormat(CultureInfo.InvariantCulture, " sound {0} {1} volume {2:0.00}", sound.clip.name,
