@@ -179,7 +179,7 @@ public class PlayTests : GameTest
 		KillShip();
 		Seconds(Field(0).PlayerWatcher.RespawnTime - 0.3f);
 		data.PlayerScore = 300;
-		while (!Field(0).WorldGameOver) Frames(1);
+		for (int i = 0; i < 60 && !Field(0).WorldGameOver; i++) Frames(1);
 		Assert.True(One<InGameScoreUpdater>().UpgradePending);
 		Seconds(7);
 		Assert.Equal(0.15f, data.playerStats.rateOfFire);
