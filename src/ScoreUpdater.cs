@@ -71,11 +71,12 @@ public class ScoreUpdater : MonoBehaviour
 		if(manager.PlayerScore == 0)
 			yield break;
 		
-		// The unsigned subtraction can overshoot halfway only while the score stays larger than
-		// the step. Example: score 100, halfway 50; steps of 1, 11 and 21 leave 67, then 31 leaves
-		// 36.
+		// A step can overshoot halfway, but it never takes more than is left, so PlayerScore (an
+		// unsigned value) never wraps below zero. Example: score 100, halfway 50; steps of 1, 11
+		// and 21 leave 67, then 31 leaves 36; score 25 moves 1 and 11, then the 13 left.
 		while(manager.PlayerScore > halfway)
 		{
+			if(updateAmount > manager.PlayerScore) updateAmount = manager.PlayerScore;
 			manager.PlayerScore -= updateAmount;
 			manager.PlayerTotalScore += updateAmount;
 			

@@ -55,6 +55,12 @@ public class CreditsAndScoreTests : GameTest
 		Assert.Equal(1, Application.loadedLevel);
 		Assert.Equal(1100u, data.PlayerTotalScore);
 		Assert.Equal(0u, data.PlayerScore);
+
+		data.PlayerScore = 25;
+		Engine.LoadScene(3);
+		Seconds(1);
+		Assert.Equal("00000000001125", Text("TotalScore"));
+		Assert.Equal(0u, data.PlayerScore);
 	}
 
 	[Fact]
