@@ -100,9 +100,8 @@ public class CreditsBehavior : MonoBehaviour
 				if (!STCs.ContainsKey (reader.Name.ToLower ()))
 				{
 					Debug.LogError ("Couldn't create credit object '" + reader.Name +  "'");
-					// Unknown tags are only stepped over by one node, so their text content is not
-					// read as another entry.
-					reader.Read ();
+					// Unknown tags are skipped with their content, so the next entry is read.
+					reader.Skip ();
 					continue;
 				}
 

@@ -23,6 +23,17 @@ public class CreditsAndScoreTests : GameTest
 	}
 
 	[Fact]
+	public void CreditsGoOnPastAnElementTheyDoNotKnow()
+	{
+		StartToMainMenu();
+		Engine.LoadScene(4);
+		One<CreditsBehavior>().XMLCredits = new TextAsset("<?xml version=\"1.0\"?><Credits><Name>First</Name><Music>Someone</Music><Name>Last</Name></Credits>");
+		Frames(1);
+		Assert.True(Logged("Couldn't create credit object 'Music'"));
+		Assert.Equal(new[] { "First", "Last" }, All<TextMesh>().Select(t => t.text).ToArray());
+	}
+
+	[Fact]
 	public void AKeyEndsTheCreditsAtOnce()
 	{
 		StartToMainMenu();
