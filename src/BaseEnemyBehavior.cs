@@ -23,9 +23,9 @@ public abstract class BaseEnemyBehavior : GameFieldObject
 
     public override void Init(GameFieldManagerBehavior Base)
     {
-        // While an override move is running, stay off the game-over event so re-initializing
-        // cannot trigger another move.
-        if (MovementOverride)
+        // While the walk to another field is running, stay off the game-over event so
+        // re-initializing cannot trigger another move; the arrival re-initializes on the new field.
+        if (MovementOverride && transitionStatus == WorldTransitionStatus.STS_ToNewWorld)
             return;
 
         Base.OnWorldGameOver += OnWorldGameOver;
@@ -87,6 +87,8 @@ public abstract class BaseEnemyBehavior : GameFieldObject
 
         GameFieldManagerBehavior OldWorld = GameFieldManagerBehavior.GetWorldRoot(this.gameObject);
         GameFieldManagerBehavior NewWorld = ScreenManager.Instance.GetAliveWorld(index);
+        // The old field's game over is left; arriving subscribes to the new field's.
+        OldWorld.OnWorldGameOver -= OnWorldGameOver;
 
         NewGameWorld = NewWorld;
         OverridePosition = ScreenManager.Instance.GetRelativeWorldPosition(OldWorld, NewWorld );

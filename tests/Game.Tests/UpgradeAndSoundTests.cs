@@ -132,10 +132,11 @@ public class UpgradeAndSoundTests : GameTest
 		Assert.True(Field(0).Player);
 		Assert.Equal(0, data.PlayerLivesLeft);
 
-		UnityEngine.Object.Destroy(enemy);
 		UnityEngine.Object.Destroy(Field(1).Player.gameObject);
 		Seconds(3.2f);
 		Assert.True(Field(1).WorldGameOver);
+		Assert.Equal(-12, ((Vector3)Member(enemy.GetComponent<TrackerEnemyBehavior>(), "OverridePosition")).x);
+		UnityEngine.Object.Destroy(enemy);
 		Seconds(5);
 		Assert.Equal(2, Application.loadedLevel);
 		UnityEngine.Object.Destroy(Field(0).Player.gameObject);
