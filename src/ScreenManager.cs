@@ -133,6 +133,11 @@ public class ScreenManager : MonoBehaviour
 			
 			for(int i = 0; i < GameFields.Length; i++)
 			{
+				// Fields that CreateWorld did not make (preassigned or found by tag) are not yet
+				// subscribed; leaving first keeps a created field to one subscription.
+				GameFields[i].OnWorldGameOver -= WorldGameOver;
+				GameFields[i].OnWorldGameOver += WorldGameOver;
+
 				Camera[] cameras = GameFields[i].GetComponentsInChildren<Camera>(true);
 				
 				if(cameras.Length == 0)

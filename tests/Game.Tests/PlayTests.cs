@@ -187,6 +187,21 @@ public class PlayTests : GameTest
 	}
 
 	[Fact]
+	public void AFieldFoundInTheSceneEndsTheGameWhenItIsLost()
+	{
+		StartToMainMenu();
+		Engine.LoadScene(2);
+		UnityEngine.Object.Instantiate(Resources.Load("Worlds/PanelWorld"));
+		Frames(2);
+		Assert.True(Logged("There were game fields found."));
+		StopWaves();
+		PlayerDataManager.Instance.PlayerLivesLeft = 0;
+		KillShip();
+		Seconds(10);
+		Assert.Equal(3, Application.loadedLevel);
+	}
+
+	[Fact]
 	public void PauseStopsTheGameAndOffersItsMenus()
 	{
 		StartGame();
