@@ -173,9 +173,9 @@ public class InGameScoreUpdater : MonoBehaviour
 		// Caps the bar at the threshold so it does not overflow before the upgrade is applied.
 		progressBar.progressValue = Mathf.Clamp(totalScore, 0, progressBar.endValue);
 		
-		// A strict greater-than, so reaching the threshold exactly does not grant the upgrade. The
+		// Reaching the threshold exactly grants the upgrade, as Start counts it earned. The
 		// upgrading flag stops a second coroutine from starting while one is running.
-		if(!upgrading && totalScore > upgrades[nextUpgrade].scoreRequired)
+		if(!upgrading && totalScore >= upgrades[nextUpgrade].scoreRequired)
 		{
 			if(UpgradeSoundEffectObject != null)
 				StartCoroutine(GiveUpgradeAndPlaySoundEffect());

@@ -159,7 +159,7 @@ public class ScoreUpdater : MonoBehaviour
 		
 		// Stopping the coroutines may have left a GiveUpgrade pending; this loop applies whatever
 		// it missed.
-		while(nextUpgrade != upgrades.Count && PlayerDataManager.Instance.PlayerTotalScore > upgrades[nextUpgrade].scoreRequired)
+		while(nextUpgrade != upgrades.Count && PlayerDataManager.Instance.PlayerTotalScore >= upgrades[nextUpgrade].scoreRequired)
 		{
 			upgrades[nextUpgrade].ActivateUpgrades();
 			nextUpgrade++;
@@ -203,7 +203,7 @@ public class ScoreUpdater : MonoBehaviour
 		
 		progressBar.progressValue = PlayerDataManager.Instance.PlayerTotalScore;
 		
-		if(PlayerDataManager.Instance.PlayerTotalScore > upgrades[nextUpgrade].scoreRequired)
+		if(PlayerDataManager.Instance.PlayerTotalScore >= upgrades[nextUpgrade].scoreRequired)
 		{
 			// Set before starting the coroutine so the tally waits; the coroutine applies the
 			// upgrade one frame later.

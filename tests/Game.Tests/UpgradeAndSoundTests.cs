@@ -54,14 +54,14 @@ public class UpgradeAndSoundTests : GameTest
 	}
 
 	[Fact]
-	public void AnUpgradeIsGrantedOnlyPastItsThreshold()
+	public void AnUpgradeIsGrantedOnReachingItsThreshold()
 	{
 		StartGame();
 		StopWaves();
-		PlayerDataManager.Instance.PlayerScore = 500;
+		PlayerDataManager.Instance.PlayerScore = 499;
 		Seconds(3);
 		Assert.Equal(5, PlayerDataManager.Instance.PlayerLivesLeft);
-		PlayerDataManager.Instance.PlayerScore = 501;
+		PlayerDataManager.Instance.PlayerScore = 500;
 		Seconds(3);
 		Assert.Equal(6, PlayerDataManager.Instance.PlayerLivesLeft);
 	}
