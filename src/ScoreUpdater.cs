@@ -155,7 +155,6 @@ public class ScoreUpdater : MonoBehaviour
 		PlayerDataManager.Instance.PlayerTotalScore += PlayerDataManager.Instance.PlayerScore;
 		
 		PlayerDataManager.Instance.PlayerScore = 0;
-		PlayerDataManager.Instance.PlayerLivesLeft = PlayerDataManager.Instance.PlayerTotalLives;
 		
 		// Stopping the coroutines may have left a GiveUpgrade pending; this loop applies whatever
 		// it missed.
@@ -164,6 +163,8 @@ public class ScoreUpdater : MonoBehaviour
 			upgrades[nextUpgrade].ActivateUpgrades();
 			nextUpgrade++;
 		}
+		// Refilled after the upgrades, so new total lives are given too.
+		PlayerDataManager.Instance.PlayerLivesLeft = PlayerDataManager.Instance.PlayerTotalLives;
 	}
 	
 	private void LoadXmlUpgrades()
