@@ -18,7 +18,6 @@ public class TrackerEnemyBehavior : BaseEnemyBehavior
 		get
 		{
 			var difficulty = GameFieldManagerBehavior.NormalizedWorldDifficulty;
-			// This is computed but unused; Update uses the unscaled speed.
 			return Mathf.Lerp(speed, speed * 4.0f, difficulty);
 		}
 	}
@@ -50,7 +49,9 @@ public class TrackerEnemyBehavior : BaseEnemyBehavior
 			}
 			
 			Vector3 trackingDirection = manager.Player.transform.position - transform.position;
-			trackingDirection = trackingDirection.normalized * speed * TimeManager.Instance.Timescale;
+			// The force is given per 60 fps frame and scaled by this frame's (scaled) length, so it
+			// comes to the same whatever the frame rate, and stops while time is frozen.
+			trackingDirection = trackingDirection.normalized * adjustedSpeed * Time.deltaTime / TimeManager.Instance.ActualDeltaTime;
 			rigidbody.AddForce(trackingDirection);
 		}
 		else
