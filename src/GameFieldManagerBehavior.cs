@@ -49,9 +49,8 @@ public class GameFieldManagerBehavior : MonoBehaviour
 		{
 			float dif = WorldDifficulty;
 			dif = Mathf.Clamp(dif, MinDifficulty, MaxDifficulty);
-			// This divides by the range (99), not by the maximum, and does not subtract
-			// MinDifficulty first. So 1 maps to about 0.0101 and 100 maps to about 1.0101.
-			float ret = dif / (MaxDifficulty - MinDifficulty);
+			// MinDifficulty maps to 0 and MaxDifficulty to 1.
+			float ret = (dif - MinDifficulty) / (MaxDifficulty - MinDifficulty);
 			return ret;
 		}
 	}

@@ -198,6 +198,7 @@ public class UpgradeAndSoundTests : GameTest
 	{
 		StartGame();
 		StopWaves();
+		UnityEngine.Random.seed = 2;
 		ScreenManager.Instance.OpenGameField();
 		ScreenManager.Instance.OpenGameField();
 		Frames(2);
