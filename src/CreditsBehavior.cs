@@ -50,9 +50,8 @@ public class CreditsBehavior : MonoBehaviour
 			GameObject go = tm.gameObject;
 			Vector3 v = go.transform.position;
 			
-			// The speed is added once per frame, not scaled by deltaTime, so scroll speed depends
-			// on frame rate.
-			v.y += creditsSpeed;
+			// The speed is in units a second, so the scroll does not depend on the frame rate.
+			v.y += creditsSpeed * Time.deltaTime;
 			
 			go.transform.position = v;
 		}
