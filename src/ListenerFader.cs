@@ -13,6 +13,7 @@ public class ListenerFader : MonoBehaviour
 	public float QuietVolume = .25f;
 	
 	private float previousVolume;
+	private bool unpausing;
 
 	void Start()
 	{
@@ -36,19 +37,21 @@ public class ListenerFader : MonoBehaviour
 
 	void GamePaused()
 	{
-		// The volume is remembered on pause so unpausing can return to it. A second pause without
-		// an unpause would overwrite it with the quiet level.
-		previousVolume = audio.volume;
-		// The string overload only stops coroutines started by name. This one is started through
-		// the IEnumerator, so the stop may not cancel a fade that is already running.
+		// The volume is remembered on pause so unpausing can return to it; while the fade back to
+		// it is still running, the remembered volume is kept. A second pause without an unpause
+		// would overwrite it with the quiet level.
+		if (!unpausing) previousVolume = audio.volume;
+		unpausing = false;
+		// Started by name, so that the string overload stops a fade that is already running.
 		StopCoroutine("ChangeVolume");
-		StartCoroutine(ChangeVolume(QuietVolume));
+		StartCoroutine("ChangeVolume", QuietVolume);
 	}
 
 	void GameUnpaused()
 	{
+		unpausing = true;
 		StopCoroutine("ChangeVolume");
-		StartCoroutine(ChangeVolume(previousVolume));
+		StartCoroutine("ChangeVolume", previousVolume);
 	}
 
 	/// <summary>
@@ -73,5 +76,6 @@ public class ListenerFader : MonoBehaviour
 			audio.volume = Mathf.Lerp(startingVolume, newVolume, 1.0f - (timeLeft / VolumeFadeTime));
 			yield return null;
 		}
+		unpausing = false;
 	}
 }

@@ -407,14 +407,21 @@ namespace UnityEngine
 
 		#region Coroutines
 
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, string methodName, object value)
+		{
+			MethodInfo m = FindMessage(owner.GetType(), methodName);
+			IEnumerator routine = (IEnumerator)m.Invoke(owner, m.GetParameters().Length == 0 ? null : new[] { value });
+			return StartCoroutine(owner, routine, methodName);
+		}
+
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
 		{
 			if (!owner.go.ActiveInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.go.m_Name + "' is inactive!");
 				return null;
 			}
-			Coroutine c = new Coroutine { owner = owner, routine = routine };
+			Coroutine c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
 			coroutines.Add(c);
 			Resume(c);
 			return c;
@@ -449,11 +456,11 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void StopCoroutines(MonoBehaviour owner)
+		internal static void StopCoroutines(MonoBehaviour owner, string methodName = null)
 		{
 			foreach (Coroutine c in coroutines.ToArray())
 			{
-				if (!ReferenceEquals(c.owner, owner)) continue;
+				if (!ReferenceEquals(c.owner, owner) || (methodName is not null && c.methodName != methodName)) continue;
 				c.done = true;
 				coroutines.Remove(c);
 			}

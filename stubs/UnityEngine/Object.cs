@@ -241,8 +241,10 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		public Coroutine StartCoroutine(IEnumerator routine) { Check(); return Engine.StartCoroutine(this, routine); }
-		/// <summary>Stops only routines started by name, and none are: a routine started from an IEnumerator runs on.</summary>
-		public void StopCoroutine(string methodName) { }
+		/// <summary>Starts the routine method of that name with the value, if it takes one; StopCoroutine stops it by the name.</summary>
+		public Coroutine StartCoroutine(string methodName, object value = null) { Check(); return Engine.StartCoroutine(this, methodName, value); }
+		/// <summary>Stops only routines started by name: a routine started from an IEnumerator runs on.</summary>
+		public void StopCoroutine(string methodName) { Engine.StopCoroutines(this, methodName); }
 		public void StopAllCoroutines() { Engine.StopCoroutines(this); }
 	}
 
@@ -261,6 +263,7 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour owner;
 		internal IEnumerator routine;
+		internal string methodName;
 		internal bool done;
 		internal object waitingFor;
 		internal float resumeAt;
